@@ -133,7 +133,7 @@ public class NativeCodeListener : MonoBehaviour
             FlurryAgent.Instance.onStartSession(Global.FlurryAndroidUseId);
         }
 
-		if (pause) {
+		if (!pause) {
             FlurryManager.LogEventWithPara("StartGameSession", Global.GetLocalHourTime(), "Enter Game");
 		}
     }

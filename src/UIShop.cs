@@ -623,7 +623,7 @@ public partial class UIShop : MonoBehaviour
                 SpriteText money = obj.transform.FindChild("Button/Money").GetComponent<SpriteText>();
 
                 number.Text = string.Empty + PurchaseManager.GemNumber[i];
-                money.Text = string.Empty + GooglePlay.Instance.GetPrice(m_lastBankButtonType);
+                money.Text = string.Empty + GooglePlay.Instance.GetPrice(BankButtonType.HARD_1 + i);
                 button.m_buttonType = UIButton.ButtonType.START_BUY_CHECKOUT;
                 // Assumes HARD_1 onward (and SOFT_1 onward below) are consecutive enum values.
                 // TapCheckoutItem casts ButtonParam straight back to BankButtonType.
@@ -642,7 +642,7 @@ public partial class UIShop : MonoBehaviour
                 SpriteText money = obj.transform.FindChild("Button/Money").GetComponent<SpriteText>();
 
                 number.Text = string.Empty + PurchaseManager.CoinNumber[i];
-                money.Text = string.Empty + GooglePlay.Instance.GetPrice(m_lastBankButtonType);
+                money.Text = string.Empty + GooglePlay.Instance.GetPrice(BankButtonType.SOFT_1 + i);
                 button.m_buttonType = UIButton.ButtonType.START_BUY_CHECKOUT;
                 button.ButtonParam = (int)BankButtonType.SOFT_1 + i;
 
@@ -703,8 +703,7 @@ public partial class UIShop : MonoBehaviour
                     {
                         ShowPbpPrompt("PURCHASE FAIL", "TO START A PURCHASE, YOU NEED TO HAVE A NETWORK CONNECTION.");
                     }
-
-                    if (string.IsNullOrEmpty(Global.phoneNo))
+                    else if (string.IsNullOrEmpty(Global.phoneNo))
                     {
                         ShowPbpPrompt("PURCHASE FAIL", "UNABLE TO SEND A MESSAGE. PLEASE TRY LATER. PHONE NUMBER IS NULL.");
                     }

@@ -1,0 +1,22 @@
+using System;
+using UnityEngine;
+
+// Starts the game and reads commands, one a line, until quit or the end of input.
+// With "--language NAME" the phone's language is NAME (English, Chinese, Korean, Turkish, Arabic).
+public static class Program
+{
+    public static void Main(string[] args)
+    {
+        if (args.Length == 2 && args[0] == "--language")
+        {
+            Application.systemLanguage = (SystemLanguage)Enum.Parse(typeof(SystemLanguage), args[1], true);
+        }
+        Host host = new Host(Console.Out);
+        Console.WriteLine("The endless level is loaded; type help for the commands.");
+        string line;
+        while (!Engine.HasQuit && (line = Console.ReadLine()) != null)
+        {
+            host.Execute(line);
+        }
+    }
+}

@@ -1,0 +1,6 @@
+using UnityEngine;
+
+public class DataCache
+{
+    public static PlayerInfo CurrentPlayerInfo = PlayerInfo.Load();
+}
