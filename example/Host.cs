@@ -116,7 +116,7 @@ public class Host
     {
         GameObject target = Resolve(path);
         UIButton button = target ? target.GetComponent<UIButton>() : null;
-        if (!button || !target.active)
+        if (!button || !Visible(target))
         {
             m_out.WriteLine("no button to tap at " + path);
         }
@@ -165,7 +165,7 @@ public class Host
     {
         foreach (GameObject go in Engine.Objects)
         {
-            if (!go.active)
+            if (!Visible(go))
             {
                 continue;
             }
@@ -186,11 +186,24 @@ public class Host
     {
         foreach (GameObject go in Engine.Objects)
         {
-            if (go.active && go.GetComponent<UIButton>())
+            if (Visible(go) && go.GetComponent<UIButton>())
             {
                 m_out.WriteLine("tap " + PathOf(go));
             }
         }
+    }
+
+    // Shown: active, and standing on the 960 x 640 screen.
+    private static bool Visible(GameObject go)
+    {
+        float x = 0;
+        float y = 0;
+        for (Transform t = go.transform; t != null; t = t.parent)
+        {
+            x += t.localPosition.x;
+            y += t.localPosition.y;
+        }
+        return go.active && x >= -480 && x <= 480 && y >= -320 && y <= 320;
     }
 
     // A child whose name its siblings share is named by its index.

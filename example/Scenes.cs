@@ -222,10 +222,8 @@ public static class Scenes
         Button(levelUp, "ButtonLevelUp", shop, "procesCharacterLevelUp", "LEVEL UP");
         Button(levelUp, "ButtonBack", shop, "HideSimpleLevelUpMenu", "BACK");
 
-        foreach (string menu in new string[] { "SubMenuMask", "BankExchange", "Pay", "PayPrompt", "Loading", "IapResult", "SimpleLevelUp" })
-        {
-            At(shopObject, menu).SetActiveRecursively(false);
-        }
+        At(shopObject, "SubMenuMask").active = false;
+        At(shopObject, "Loading").active = false;
     }
 
     // The light that sweeps over a sub menu's background as it comes in.

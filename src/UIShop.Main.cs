@@ -41,6 +41,9 @@ public partial class UIShop : MonoBehaviour
     private PackedSprite m_CurSubMenuBgLight;
     private Vector3 m_CurSubMenuBgLightStartV = new Vector3(-300, 0, 0);
     private Vector3 m_CurSubMenuBgLightEndV = new Vector3(300, 0, 0);
+    // Where a sub menu stands on screen, and where it waits below the screen.
+    private Vector3 m_subMenuInPos = Vector3.zero;
+    private Vector3 m_subMenuOutPos = new Vector3(0, -640, 0);
 
     void Awake()
     {
@@ -55,6 +58,10 @@ public partial class UIShop : MonoBehaviour
         m_bankLoading = transform.FindChild("Loading").gameObject;
         m_IapReslut = transform.FindChild("IapResult").gameObject;
         m_SimpleLevelUpSubmenu = transform.FindChild("SimpleLevelUp").gameObject;
+        foreach (GameObject subMenu in new GameObject[] { m_bankExchangeSubMenu, m_paySubmenu, m_payPromptSubmenu, m_bankLoading, m_IapReslut, m_SimpleLevelUpSubmenu })
+        {
+            subMenu.transform.localPosition = m_subMenuOutPos;
+        }
 
         int gemKinds = PurchaseManager.GemNumber.Length;
         m_bankList = new BankStruct[gemKinds + PurchaseManager.CoinNumber.Length];
@@ -110,10 +117,10 @@ public partial class UIShop : MonoBehaviour
         }
     }
 
-    // A sub menu comes in with the light sweeping over its background.
+    // A sub menu slides in from below the screen, with the light sweeping over its background.
     private void PlayShowSubMenuAnimation(GameObject subMenu)
     {
-        subMenu.SetActiveRecursively(true);
+        AnimatePosition.Do(subMenu, EZAnimation.ANIM_MODE.FromTo, m_subMenuOutPos, m_subMenuInPos, EZAnimation.GetInterpolator(EZAnimation.EASING_TYPE.Linear), 0.2f, 0.0f, null, null);
         Transform light = subMenu.transform.FindChild("BgLight");
         if (light != null)
         {
@@ -124,7 +131,7 @@ public partial class UIShop : MonoBehaviour
 
     private void PlayHideSubMenuAnimation(GameObject subMenu)
     {
-        subMenu.SetActiveRecursively(false);
+        AnimatePosition.Do(subMenu, EZAnimation.ANIM_MODE.FromTo, subMenu.transform.localPosition, m_subMenuOutPos, EZAnimation.GetInterpolator(EZAnimation.EASING_TYPE.Linear), 0.2f, 0.0f, null, null);
     }
 
     public void ShowBuyResult(bool success, string text)

@@ -108,7 +108,6 @@ public class UIScrollList : MonoBehaviour
     public void AddItem(GameObject item)
     {
         item.transform.parent = transform;
-        item.active = gameObject.active;
         m_items.Add(item);
     }
 }
@@ -189,6 +188,8 @@ public class AnimatePosition : EZAnimation
         anim.m_startDelegate = startDel;
         anim.m_finishDelegate = del;
         sub.transform.localPosition = begin;
+        // A new position animation of an object takes the place of the one it had.
+        EZAnimation.s_running.RemoveAll(a => a is AnimatePosition && ((AnimatePosition)a).m_subject == sub);
         EZAnimator.Run(anim);
         return anim;
     }
