@@ -31,6 +31,7 @@ public class Host
         "run [N]                 run N frames of 0.1 s (default 1)\n" +
         "key NAME                hold Escape, Home or Menu for one frame\n" +
         "pause | resume | quit   the application is paused, resumed or quit\n" +
+        "offline | online        the phone loses or finds its network\n" +
         "end W T E B C P [G M]   end the level: waves, seconds, enemies, bosses, best combo,\n" +
         "                        perfect waves, and gold and gems picked up\n" +
         "load SCENE              load EndlessLevel or Shop\n" +
@@ -60,6 +61,8 @@ public class Host
             case "pause": Engine.Pause(true); break;
             case "resume": Engine.Pause(false); break;
             case "quit": Application.Quit(); break;
+            case "offline": Device.NetworkReachable = false; break;
+            case "online": Device.NetworkReachable = true; break;
             case "end": EndLevel(words); break;
             case "load": Application.LoadLevel(words[1]); Run(2); break;
             case "network":

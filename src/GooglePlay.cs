@@ -17,7 +17,7 @@ public class GooglePlay
     // 1: supported; 0: not supported or no network; 2: unknown.
     public int GetIabSupported()
     {
-        return GooglePlayStore.BillingSupported;
+        return GooglePlayStore.GetBillingSupported();
     }
 
     public string GetPrice(BankButtonType type)

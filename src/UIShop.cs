@@ -152,6 +152,7 @@ public partial class UIShop : MonoBehaviour
 
                     DataCache.CurrentPlayerInfo.CopyLevelExp(l_actor.m_characterType);
                     DataCache.CurrentPlayerInfo.SaveLevelExp();
+                    UpdateText();
 
                     HideSimpleLevelUpMenu();
                     FlurryManager.LogEventWithPara("SpendCoins", string.Empty + l_nextCharacterDate.m_cost, "CharacterLevelUp");

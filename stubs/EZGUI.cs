@@ -9,7 +9,6 @@ public class SpriteText : MonoBehaviour
 {
     public enum Anchor_Pos
     {
-        Upper_Left,
         Middle_Left,
         Middle_Center,
         Middle_Right

@@ -10,6 +10,11 @@ public static class GooglePlayStore
 {
     // 1: in-app billing supported; 0: not supported or no network; 2: unknown.
     public static int BillingSupported = 1;
+
+    public static int GetBillingSupported()
+    {
+        return Device.NetworkReachable ? BillingSupported : 0;
+    }
     public static bool Paid;
 
     private static Dictionary<string, string> s_prices = new Dictionary<string, string>

@@ -69,7 +69,7 @@ public class ShopTests : GameTest
         Do("tap Shop/ButtonLevelUp");
         Assert.Equal("5000", Text("Shop/SimpleLevelUp/Cost"));
         Do("tap Shop/SimpleLevelUp/ButtonLevelUp");
-        Assert.Equal(1000, Player.GetRealGold());
+        Assert.Equal("1000", Text("Shop/Gold"));
         Assert.Equal(560, UIShop.Active.transform.FindChild("Character").GetComponent<Actor>().m_maxHp);
         Assert.DoesNotContain("SimpleLevelUp/ButtonLevelUp", Screen());
         DataCache.CurrentPlayerInfo = PlayerInfo.Load();

@@ -41,11 +41,6 @@ namespace UnityEngine
         {
             get { return new Vector3(1, 1, 1); }
         }
-
-        public override string ToString()
-        {
-            return "(" + x + ", " + y + ", " + z + ")";
-        }
     }
 
     public static class Mathf
@@ -56,7 +51,6 @@ namespace UnityEngine
     public static class Time
     {
         public static float deltaTime;
-        public static float time;
     }
 
     public static class Random

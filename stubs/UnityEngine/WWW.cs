@@ -9,7 +9,6 @@ namespace UnityEngine
     {
         private static HttpClient s_client = new HttpClient(new HttpClientHandler { UseProxy = false });
         private Task<string> m_request;
-        private string m_error;
 
         public WWW(string url)
         {
@@ -22,9 +21,8 @@ namespace UnityEngine
             {
                 return await s_client.GetStringAsync(url);
             }
-            catch (System.Exception e)
+            catch (System.Exception)
             {
-                m_error = e.Message;
                 return string.Empty;
             }
         }
@@ -37,11 +35,6 @@ namespace UnityEngine
         public string text
         {
             get { return isDone ? m_request.Result : string.Empty; }
-        }
-
-        public string error
-        {
-            get { return m_error; }
         }
     }
 }
