@@ -104,6 +104,11 @@ public class Host
             n[i - 1] = int.Parse(words[i], CultureInfo.InvariantCulture);
         }
         EndlessLevel level = EndlessLevel.Active;
+        if (!level)
+        {
+            m_out.WriteLine("no level is being played");
+            return;
+        }
         level.m_wave[0] = n[0];
         level.m_time[0] = n[1];
         level.m_enemyKilledNumber[0] = n[2];

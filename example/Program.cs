@@ -16,7 +16,14 @@ public static class Program
         string line;
         while (!Engine.HasQuit && (line = Console.ReadLine()) != null)
         {
-            host.Execute(line);
+            try
+            {
+                host.Execute(line);
+            }
+            catch (Exception e)
+            {
+                Console.WriteLine("cannot do that: " + e.Message);
+            }
         }
     }
 }

@@ -14,7 +14,8 @@ public abstract class GameTest
 
     protected GameTest()
     {
-        Console.SetOut(Output);
+        TextWriter output = TextWriter.Synchronized(Output);
+        Console.SetOut(output);
         Engine.Reset();
         Application.persistentDataPath = Path.Combine(Path.GetTempPath(), "game-test-" + Guid.NewGuid());
         Application.platform = RuntimePlatform.Android;
@@ -30,7 +31,7 @@ public abstract class GameTest
         GameServer.MTStatus = "5";
         GameServer.DNStatus = "5";
         Device.NetworkReachable = true;
-        Host = new Host(Output);
+        Host = new Host(output);
     }
 
     protected PlayerInfo Player

@@ -35,10 +35,16 @@ public class NativeTests : GameTest
         GooglePlayStore.Paid = true;
         Do("tap Shop/Bank/Button1", "tap Shop/Pay/CheckoutBG", "tap Shop/Pay/CheckoutItems/ScrollList/1/Button");
         Assert.Equal(138, Player.GetRealSilicon());
+        GameObject select = new GameObject("CharacterSelect");
+        Scenes.At(select, "Gems").AddComponent<SpriteText>();
+        Scenes.At(select, "PurchaseConfirm");
+        select.AddComponent<UICharacterSelect>();
         NativeCodeListener.BuyItemName = "soft_2";
         SendToListener("BuyTstoreItemReslutOk", "x");
         SendToListener("BuyVerizonItemReslutOk", "x");
         Assert.Equal(220000, Player.GetRealGold());
+        Assert.Equal("138", Text("CharacterSelect/Gems"));
+        Assert.False(Active("CharacterSelect/PurchaseConfirm"));
         NativeCodeListener.LAST_BUY_ITEM_ID = GooglePlay.Instance.prefix + "hard_6";
         SendToListener("BuyCMGCItemReslutOk", "x");
         Assert.Equal(138 + 1750, Player.GetRealSilicon());
