@@ -13,6 +13,7 @@ public class Host
 {
     public const float FrameTime = 0.1f;
     private TextWriter m_out;
+    private EndlessLevel m_endedLevel;
 
     public Host(TextWriter output)
     {
@@ -64,7 +65,15 @@ public class Host
             case "offline": Device.NetworkReachable = false; break;
             case "online": Device.NetworkReachable = true; break;
             case "end": EndLevel(words); break;
-            case "load": Application.LoadLevel(words[1]); Run(2); break;
+            case "load":
+                if (Engine.SceneIndex(words[1]) < 0)
+                {
+                    m_out.WriteLine("no scene " + words[1]);
+                    break;
+                }
+                Application.LoadLevel(words[1]);
+                Run(2);
+                break;
             case "network":
                 Global.IsNetWork = true;
                 Network.isServer = true;
@@ -104,11 +113,12 @@ public class Host
             n[i - 1] = int.Parse(words[i], CultureInfo.InvariantCulture);
         }
         EndlessLevel level = EndlessLevel.Active;
-        if (!level)
+        if (!level || level == m_endedLevel)
         {
             m_out.WriteLine("no level is being played");
             return;
         }
+        m_endedLevel = level;
         level.m_wave[0] = n[0];
         level.m_time[0] = n[1];
         level.m_enemyKilledNumber[0] = n[2];

@@ -9,7 +9,6 @@ public class Actor : MonoBehaviour
     public CharacterType m_characterType;
     public int m_level = 1;
     public int m_maxHp;
-    public int m_hp;
 
     void Awake()
     {
@@ -24,7 +23,6 @@ public class Actor : MonoBehaviour
         if (data != null)
         {
             m_maxHp = data.m_hp;
-            m_hp = m_maxHp;
         }
     }
 }

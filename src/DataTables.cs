@@ -10,8 +10,8 @@ using StriveEnums;
 /// </summary>
 public class DataTables
 {
-    private static Dictionary<int, string[]> s_texts;
-    private static List<CharacterData> s_characters;
+    private static Dictionary<int, string[]> m_texts;
+    private static List<CharacterData> m_characters;
 
     private static string[] ReadRows(string fileName)
     {
@@ -28,25 +28,25 @@ public class DataTables
 
     public static string GetTextDataByID(int id, TextDataEnum language)
     {
-        if (s_texts == null)
+        if (m_texts == null)
         {
-            s_texts = new Dictionary<int, string[]>();
+            m_texts = new Dictionary<int, string[]>();
             foreach (string row in ReadRows("texts.txt"))
             {
                 string[] cells = row.Split('|');
-                s_texts[int.Parse(cells[0])] = cells;
+                m_texts[int.Parse(cells[0])] = cells;
             }
         }
         string[] text;
-        return s_texts.TryGetValue(id, out text) ? text[(int)language + 1] : string.Empty;
+        return m_texts.TryGetValue(id, out text) ? text[(int)language + 1] : string.Empty;
     }
 
     // Null where the table has no row for that character and level.
     public static CharacterData GetCharacterData(CharacterType type, int level)
     {
-        if (s_characters == null)
+        if (m_characters == null)
         {
-            s_characters = new List<CharacterData>();
+            m_characters = new List<CharacterData>();
             foreach (string row in ReadRows("characters.txt"))
             {
                 string[] cells = row.Split('|');
@@ -58,10 +58,10 @@ public class DataTables
                 data.m_attack = int.Parse(cells[4]);
                 data.m_defense = int.Parse(cells[5]);
                 data.m_critRate = float.Parse(cells[6], System.Globalization.CultureInfo.InvariantCulture);
-                s_characters.Add(data);
+                m_characters.Add(data);
             }
         }
-        foreach (CharacterData data in s_characters)
+        foreach (CharacterData data in m_characters)
         {
             if (data.m_type == type && data.m_level == level)
             {

@@ -24,7 +24,15 @@ public static class GameServer
         Uri uri = new Uri(anyUrl);
         s_listener = new HttpListener();
         s_listener.Prefixes.Add("http://" + uri.Host + ":" + uri.Port + "/");
-        s_listener.Start();
+        try
+        {
+            s_listener.Start();
+        }
+        catch (HttpListenerException e)
+        {
+            Console.WriteLine("[server] cannot listen on port " + uri.Port + ": " + e.Message);
+            return;
+        }
         Thread thread = new Thread(Serve);
         thread.IsBackground = true;
         thread.Start();

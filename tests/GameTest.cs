@@ -7,7 +7,7 @@ using Xunit;
 
 // Each test starts the program afresh through the example's host, with its own save folder and
 // the stand-ins answering as they do by default.
-public abstract class GameTest
+public abstract class GameTest : IDisposable
 {
     protected StringWriter Output = new StringWriter();
     protected Host Host;
@@ -32,6 +32,12 @@ public abstract class GameTest
         GameServer.DNStatus = "5";
         Device.NetworkReachable = true;
         Host = new Host(output);
+    }
+
+    // A script that threw is only logged by the engine; it fails the test.
+    public void Dispose()
+    {
+        Assert.DoesNotContain("Exception", Output.ToString());
     }
 
     protected PlayerInfo Player

@@ -110,10 +110,6 @@ namespace UnityEngine
         internal bool m_keepOnLoad;
         private Transform m_transform;
 
-        public GameObject() : this("New Game Object")
-        {
-        }
-
         public GameObject(string name)
         {
             this.name = name;
@@ -250,11 +246,6 @@ namespace UnityEngine
             return m_gameObject.GetComponent<T>();
         }
 
-        public Component GetComponent(Type type)
-        {
-            return m_gameObject.GetComponent(type);
-        }
-
         public void SendMessage(string methodName, object value)
         {
             m_gameObject.SendMessage(methodName, value);
@@ -340,6 +331,7 @@ namespace UnityEngine
         internal IEnumerator m_routine;
         internal MonoBehaviour m_owner;
         internal object m_waitFor;
+        internal int m_startFrame;
     }
 
     public class MonoBehaviour : Behaviour
@@ -359,6 +351,7 @@ namespace UnityEngine
             Coroutine co = new Coroutine();
             co.m_routine = routine;
             co.m_owner = this;
+            co.m_startFrame = Engine.s_frame;
             if (routine.MoveNext())
             {
                 co.m_waitFor = routine.Current;
@@ -379,6 +372,7 @@ namespace UnityEngine
         private static List<KeyValuePair<string, Action>> s_scenes = new List<KeyValuePair<string, Action>>();
         private static List<MonoBehaviour> s_pendingAwake;
         private static int s_levelToLoad = -1;
+        internal static int s_frame;
         private static Dictionary<string, MethodInfo> s_methods = new Dictionary<string, MethodInfo>();
 
         public static bool HasQuit;
@@ -410,6 +404,7 @@ namespace UnityEngine
         public static void Step(float deltaTime)
         {
             Time.deltaTime = deltaTime;
+            s_frame++;
             RunStarts();
             foreach (MonoBehaviour mb in Scripts())
             {
@@ -421,16 +416,14 @@ namespace UnityEngine
             RunStarts();
             foreach (Coroutine co in s_coroutines.ToArray())
             {
+                // A coroutine stops with its object, and resumes from the frame after it started.
                 if (!co.m_owner || !co.m_owner.gameObject.m_active)
                 {
-                    if (!co.m_owner)
-                    {
-                        s_coroutines.Remove(co);
-                    }
+                    s_coroutines.Remove(co);
                     continue;
                 }
                 WWW www = co.m_waitFor as WWW;
-                if (www != null && !www.isDone)
+                if ((www != null && !www.isDone) || co.m_startFrame == s_frame)
                 {
                     continue;
                 }

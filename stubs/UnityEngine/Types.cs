@@ -79,7 +79,6 @@ namespace UnityEngine
 
     public enum KeyCode
     {
-        None,
         Escape,
         Home,
         Menu
