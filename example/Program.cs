@@ -9,7 +9,11 @@ public static class Program
     {
         if (args.Length == 2 && args[0] == "--language")
         {
-            Application.systemLanguage = (SystemLanguage)Enum.Parse(typeof(SystemLanguage), args[1], true);
+            if (!Enum.TryParse(args[1], true, out Application.systemLanguage))
+            {
+                Console.WriteLine("no language " + args[1] + "; the languages are " + string.Join(", ", Enum.GetNames(typeof(SystemLanguage))));
+                return;
+            }
         }
         Host host = new Host(Console.Out);
         Console.WriteLine("The endless level is loaded; type help for the commands.");

@@ -17,14 +17,15 @@ public static class GooglePlayStore
     }
     public static bool Paid;
 
+    private static string s_prefix = GooglePlay.Instance.prefix;
     private static Dictionary<string, string> s_prices = new Dictionary<string, string>
     {
-        { "com.walnut.strive.hard_1", "$0.99" }, { "com.walnut.strive.hard_2", "$1.99" },
-        { "com.walnut.strive.hard_3", "$3.99" }, { "com.walnut.strive.hard_4", "$5.99" },
-        { "com.walnut.strive.hard_5", "$7.99" }, { "com.walnut.strive.hard_6", "$19.99" },
-        { "com.walnut.strive.soft_1", "$0.99" }, { "com.walnut.strive.soft_2", "$2.99" },
-        { "com.walnut.strive.soft_3", "$5.99" }, { "com.walnut.strive.soft_4", "$8.99" },
-        { "com.walnut.strive.soft_5", "$12.99" }, { "com.walnut.strive.soft_6", "$29.99" },
+        { s_prefix + "hard_1", "$0.99" }, { s_prefix + "hard_2", "$1.99" },
+        { s_prefix + "hard_3", "$3.99" }, { s_prefix + "hard_4", "$5.99" },
+        { s_prefix + "hard_5", "$7.99" }, { s_prefix + "hard_6", "$19.99" },
+        { s_prefix + "soft_1", "$0.99" }, { s_prefix + "soft_2", "$2.99" },
+        { s_prefix + "soft_3", "$5.99" }, { s_prefix + "soft_4", "$8.99" },
+        { s_prefix + "soft_5", "$12.99" }, { s_prefix + "soft_6", "$29.99" },
     };
 
     public static string GetPrice(string productId)

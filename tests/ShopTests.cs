@@ -218,7 +218,7 @@ public class ShopTests : GameTest
         Assert.Equal("$8.99", Text(Pay + "CheckoutItems/ScrollList/3/Button/Money"));
         Assert.Equal("428000", Text(Pay + "CheckoutItems/ScrollList/3/Button/Number"));
         Do("tap " + Pay + "CheckoutItems/ScrollList/3/Button");
-        Assert.Contains("[play store] purchase com.walnut.strive.soft_4: not paid", Output.ToString());
+        Assert.Contains("[play store] purchase " + GooglePlay.Instance.prefix + "soft_4: not paid", Output.ToString());
         Assert.Equal("PURCHASE FAIL", Text("Shop/IapResult/ResultStr"));
         Assert.Null(Text("Shop/Loading"));
         Assert.False(UIManager.instance.IsInputLocked());
