@@ -2,7 +2,7 @@ using System;
 using UnityEngine;
 
 // Starts the game and reads commands, one a line, until quit or the end of input.
-// With "--language NAME" the phone's language is NAME (English, Chinese, Korean, Turkish, Arabic).
+// With "--language NAME" the phone's language is NAME (English, Chinese, ChineseSimplified, ChineseTraditional, Korean, Turkish, Arabic).
 public static class Program
 {
     public static void Main(string[] args)

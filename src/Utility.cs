@@ -21,10 +21,17 @@ public class Utility
             else
                 return LanguageId.English;
         }
-        else if (Application.systemLanguage == SystemLanguage.Chinese)
+        else if (Application.systemLanguage == SystemLanguage.Chinese || Application.systemLanguage == SystemLanguage.ChineseSimplified)
         {
             if (Global.m_HaveLanguageCh)
                 return LanguageId.Chinese;
+            else
+                return LanguageId.English;
+        }
+        else if (Application.systemLanguage == SystemLanguage.ChineseTraditional)
+        {
+            if (Global.m_HaveLanguageCh)
+                return LanguageId.ChineseTra;
             else
                 return LanguageId.English;
         }

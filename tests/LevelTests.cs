@@ -184,6 +184,10 @@ public class LevelTests : GameTest
         Global.m_HaveLanguageKo = false;
         Assert.Equal(Utility.LanguageId.English, Utility.GetLanguage());
         Global.m_HaveLanguageKo = true;
+        Application.systemLanguage = SystemLanguage.ChineseSimplified;
+        Assert.Equal(Utility.LanguageId.Chinese, Utility.GetLanguage());
+        Application.systemLanguage = SystemLanguage.ChineseTraditional;
+        Assert.Equal(Utility.LanguageId.ChineseTra, Utility.GetLanguage());
         Application.systemLanguage = SystemLanguage.English;
     }
 }

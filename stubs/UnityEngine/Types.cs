@@ -111,6 +111,8 @@ namespace UnityEngine
     {
         Arabic,
         Chinese,
+        ChineseSimplified,
+        ChineseTraditional,
         English,
         Korean,
         Turkish
