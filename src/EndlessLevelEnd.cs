@@ -94,20 +94,20 @@ public class EndlessLevelEnd : MonoBehaviour
 		
 		for (int i=0; i<m_playerNum; i++)
 		{
-			string tempString = "Player" + (i + 1).ToString();
-			m_player[i] = transform.FindChild(tempString).gameObject;
-			m_playerName[i] = transform.FindChild(tempString + "/Name_Player").GetComponent<SpriteText>();
+			string playerPath = "Player" + (i + 1).ToString();
+			m_player[i] = transform.FindChild(playerPath).gameObject;
+			m_playerName[i] = transform.FindChild(playerPath + "/Name_Player").GetComponent<SpriteText>();
 			m_itemText[i] = new SpriteText[(int)Category.Length];
-			m_itemText[i][(int)Category.Wave] = transform.FindChild(tempString + "/Number_Waves").GetComponent<SpriteText>();
-			m_itemText[i][(int)Category.ElapsedTime] = transform.FindChild(tempString + "/Number_Time").GetComponent<SpriteText>();
-			m_itemText[i][(int)Category.EnemyKilled] = transform.FindChild(tempString + "/Number_EnemiesKilled").GetComponent<SpriteText>();
-			m_itemText[i][(int)Category.BossKilled] = transform.FindChild(tempString + "/Number_BossKilled").GetComponent<SpriteText>();
-			m_itemText[i][(int)Category.BestCombo] = transform.FindChild(tempString + "/Number_BestCombo").GetComponent<SpriteText>();
-			m_itemText[i][(int)Category.PerfectWave] = transform.FindChild(tempString + "/Number_PerfectWaves").GetComponent<SpriteText>();
-			m_itemText[i][(int)Category.Score] = transform.FindChild(tempString + "/Number_Score").GetComponent<SpriteText>();
+			m_itemText[i][(int)Category.Wave] = transform.FindChild(playerPath + "/Number_Waves").GetComponent<SpriteText>();
+			m_itemText[i][(int)Category.ElapsedTime] = transform.FindChild(playerPath + "/Number_Time").GetComponent<SpriteText>();
+			m_itemText[i][(int)Category.EnemyKilled] = transform.FindChild(playerPath + "/Number_EnemiesKilled").GetComponent<SpriteText>();
+			m_itemText[i][(int)Category.BossKilled] = transform.FindChild(playerPath + "/Number_BossKilled").GetComponent<SpriteText>();
+			m_itemText[i][(int)Category.BestCombo] = transform.FindChild(playerPath + "/Number_BestCombo").GetComponent<SpriteText>();
+			m_itemText[i][(int)Category.PerfectWave] = transform.FindChild(playerPath + "/Number_PerfectWaves").GetComponent<SpriteText>();
+			m_itemText[i][(int)Category.Score] = transform.FindChild(playerPath + "/Number_Score").GetComponent<SpriteText>();
 			// The rank object is a sibling named e.g. "Player1_Rank", not a child of the player
 			// object.
-			m_playerRank[i] = transform.FindChild(tempString + "_Rank").gameObject;
+			m_playerRank[i] = transform.FindChild(playerPath + "_Rank").gameObject;
 		}
 		
 		//重玩
@@ -184,12 +184,12 @@ public class EndlessLevelEnd : MonoBehaviour
 		// This reads EndlessLevel.Active with no null check, unlike the stats loop above.
 		int goldReward = LevelInfo.GetGainGlod() + EndlessLevel.Active.GetCoinNumberReward();
 		m_coinNumberText.Text = string.Empty + goldReward;
-		int barkoReward = LevelInfo.GetGemGain();
-		m_gemNumberText.Text = string.Empty + barkoReward;
+		int gemReward = LevelInfo.GetGemGain();
+		m_gemNumberText.Text = string.Empty + gemReward;
 		// The rewards are added when Activate runs, not when the reward panel appears, so calling
 		// Activate twice pays them twice.
 		DataCache.CurrentPlayerInfo.AddGold(goldReward);
-		DataCache.CurrentPlayerInfo.AddSilicon(barkoReward);
+		DataCache.CurrentPlayerInfo.AddSilicon(gemReward);
 		
 		m_restartText.Text = DataTables.GetTextDataByID(302, language);
 		m_quitText.Text = DataTables.GetTextDataByID(303, language);

@@ -34,8 +34,8 @@ public class FacebookPost : MonoBehaviour
 
 	// Use this for initialization
 	void Start () {
-		SpriteText temptext = transform.parent.FindChild("describe_TEXT").GetComponent<SpriteText>();
-		temptext.Text = m_postContent.ToUpper();
+		SpriteText describeText = transform.parent.FindChild("describe_TEXT").GetComponent<SpriteText>();
+		describeText.Text = m_postContent.ToUpper();
 	}
 	
 	/// <summary>

@@ -493,13 +493,13 @@ public partial class UIShop : MonoBehaviour
         }
 
         GameObject parentObj = m_paySubmenu.transform.FindChild("LogoItems/Logo").gameObject;
-        GameObject tmp = (GameObject)Resources.Load("UI/Shop/RojoTelcoLogo/" + Global.logoName);
-        if (tmp == null)
+        GameObject logoPrefab = (GameObject)Resources.Load("UI/Shop/RojoTelcoLogo/" + Global.logoName);
+        if (logoPrefab == null)
         {
             return;
         }
 
-        m_telco = (GameObject)Instantiate(tmp);
+        m_telco = (GameObject)Instantiate(logoPrefab);
         EZScreenPlacement adaptObj = m_telco.GetComponent<EZScreenPlacement>();
         adaptObj.relativeObject = parentObj.transform;
         Transform father = m_paySubmenu.transform.FindChild("LogoItems");
