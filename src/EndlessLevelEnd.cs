@@ -254,11 +254,10 @@ public class EndlessLevelEnd : MonoBehaviour
 			case EndState.ShowScore:
 				for (int i=0; i<m_playerNum; i++)
 				{
-					// EndState lists ShowTitle and ShowCategory ahead of the stat states, in the
-					// same order as Category, so subtracting 2 maps a Show* state to its Category
-					// index, e.g. ShowTime (3) - 2 = ElapsedTime (1). Reordering either enum
-					// breaks this.
-					m_itemText[i][(int)(m_waveEndState) - 2].gameObject.active = true;
+					// The stat states follow ShowWave in the same order as Category, so a Show*
+					// state less ShowWave is its Category index, e.g. ShowTime - ShowWave =
+					// ElapsedTime. Reordering either enum breaks this.
+					m_itemText[i][(int)m_waveEndState - (int)EndState.ShowWave].gameObject.active = true;
 				}
 				SetWaveEndWaitTime(0.5f);
 				break;
@@ -418,10 +417,9 @@ public class EndlessLevelEnd : MonoBehaviour
 	//秒传转换成时分秒，格式为00:00:00，如果99:59:59
 	private string GetTimeString(int timeInSecond)
 	{
-		int temp = timeInSecond;
-		int hour = temp / 3600;
-		int minute = temp % 3600 / 60;
-		int second = temp % 60;
+		int hour = timeInSecond / 3600;
+		int minute = timeInSecond % 3600 / 60;
+		int second = timeInSecond % 60;
 		
 		// Hours above 99 are capped at "99", but minutes and seconds are not capped, so 360000 s
 		// shows as 99 : 00 : 00.

@@ -124,7 +124,7 @@ public class NativeCodeListener : MonoBehaviour
     #region Application Life Manager
     public void OnApplicationPause(bool pause)
     {
-        if (pause == true)
+        if (pause)
         {
             FlurryAgent.Instance.onEndSession();
         }
@@ -233,8 +233,7 @@ public class NativeCodeListener : MonoBehaviour
             UIShop.Active.ShowBuyResult(true, string.Empty);
         }
 
-        string msg = name;
-        msg = msg.Replace(GooglePlay.Instance.prefix, string.Empty);
+        string msg = name.Replace(GooglePlay.Instance.prefix, string.Empty);
         int billid = -1;
         int billnum = 0;
         if (msg == "soft_1")

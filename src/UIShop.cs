@@ -624,7 +624,7 @@ public partial class UIShop : MonoBehaviour
                 SpriteText money = obj.transform.FindChild("Button/Money").GetComponent<SpriteText>();
 
                 number.Text = string.Empty + PurchaseManager.GemNumber[i];
-                money.Text = string.Empty + GooglePlay.Instance.GetPrice(BankButtonType.HARD_1 + i);
+                money.Text = GooglePlay.Instance.GetPrice(BankButtonType.HARD_1 + i);
                 button.m_buttonType = UIButton.ButtonType.START_BUY_CHECKOUT;
                 // Assumes HARD_1 onward (and SOFT_1 onward below) are consecutive enum values.
                 // TapCheckoutItem casts ButtonParam straight back to BankButtonType.
@@ -643,7 +643,7 @@ public partial class UIShop : MonoBehaviour
                 SpriteText money = obj.transform.FindChild("Button/Money").GetComponent<SpriteText>();
 
                 number.Text = string.Empty + PurchaseManager.CoinNumber[i];
-                money.Text = string.Empty + GooglePlay.Instance.GetPrice(BankButtonType.SOFT_1 + i);
+                money.Text = GooglePlay.Instance.GetPrice(BankButtonType.SOFT_1 + i);
                 button.m_buttonType = UIButton.ButtonType.START_BUY_CHECKOUT;
                 button.ButtonParam = (int)BankButtonType.SOFT_1 + i;
 
